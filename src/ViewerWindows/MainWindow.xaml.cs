@@ -315,8 +315,8 @@ namespace ViewerWindows
                 Schema = schema.Schema
             };
             tab = new TabItem();
-            SqlTabItemClass tabItem = new SqlTabItemClass(string.Format(StringTable.GetString(-24639022), this.sqlListView.GetIndex()), tab);
-            tabItem.AddClickHandler(new SqlTabItemClass.ClickEventHandler(OnCloseTab));
+            ClosableTabHeader tabItem = new ClosableTabHeader(string.Format(StringTable.GetString(-24639022), this.sqlListView.GetIndex()), tab);
+            tabItem.AddClickHandler(new ClosableTabHeader.ClickEventHandler(OnCloseTab));
             tab.Header = tabItem;
 
             tab.Content = new BinaryDataView(sql);
@@ -338,8 +338,8 @@ namespace ViewerWindows
             };
 
             TabItem tab = new TabItem();
-            SqlTabItemClass tabItem = new SqlTabItemClass(string.Format(StringTable.GetString(-24639022), this.sqlListView.GetIndex()), tab);
-            tabItem.AddClickHandler(new SqlTabItemClass.ClickEventHandler(OnCloseTab));
+            ClosableTabHeader tabItem = new ClosableTabHeader(string.Format(StringTable.GetString(-24639022), this.sqlListView.GetIndex()), tab);
+            tabItem.AddClickHandler(new ClosableTabHeader.ClickEventHandler(OnCloseTab));
             tab.Header = tabItem;
 
             tab.Content = new BinaryDataView(sql);
