@@ -13,6 +13,7 @@ namespace ViewerWindows
         {
             this.View = View;
             this.InitializeComponent();
+            this.DataContext = View;
         }
 
         public QueryResultModel View
@@ -49,9 +50,7 @@ namespace ViewerWindows
             if (this.RecordGrid.SelectedCells.Count == 1)
             {
                 System.Windows.Controls.DataGridCellInfo cell = this.RecordGrid.SelectedCells.First();
-                // The cell value is read by DisplayIndex, so this relies on columns not being
-                // reordered; after a column drag the index can point at a different field.
-                if ((cell.Item as System.Data.DataRowView)[cell.Column.DisplayIndex] is DatabaseViewer.Core.BinaryData)
+                if ((cell.Item as System.Data.DataRowView)[this.RecordGrid.Columns.IndexOf(cell.Column)] is DatabaseViewer.Core.BinaryData)
                 {
                     this.OpenPreviewMenuItem.IsEnabled = true;
                     this.SaveCellMenuItem.IsEnabled = true;
@@ -67,7 +66,7 @@ namespace ViewerWindows
             // Reached only while the menu item is enabled, which the selection handler limits to
             // exactly one binary cell, so First() has an element here.
             System.Windows.Controls.DataGridCellInfo cell = this.RecordGrid.SelectedCells.First();
-            DatabaseViewer.Core.BinaryData binaryData = (cell.Item as System.Data.DataRowView)[cell.Column.DisplayIndex] as DatabaseViewer.Core.BinaryData;
+            DatabaseViewer.Core.BinaryData binaryData = (cell.Item as System.Data.DataRowView)[this.RecordGrid.Columns.IndexOf(cell.Column)] as DatabaseViewer.Core.BinaryData;
             if (binaryData != null)
             {
                 HexViewerWindow window = new HexViewerWindow();
@@ -146,7 +145,7 @@ namespace ViewerWindows
         {
             // Reached only when the selection handler enabled this item for one binary cell, so
             // First() is safe to call twice here.
-            DatabaseViewer.Core.BinaryData binaryData = (this.RecordGrid.SelectedCells.First().Item as System.Data.DataRowView)[this.RecordGrid.SelectedCells.First().Column.DisplayIndex] as DatabaseViewer.Core.BinaryData;
+            DatabaseViewer.Core.BinaryData binaryData = (this.RecordGrid.SelectedCells.First().Item as System.Data.DataRowView)[this.RecordGrid.Columns.IndexOf(this.RecordGrid.SelectedCells.First().Column)] as DatabaseViewer.Core.BinaryData;
             if (binaryData != null)
             {
                 Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
