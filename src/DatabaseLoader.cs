@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Data.SQLite;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using DatabaseViewer.Core;
 using ViewerWindows;
@@ -196,15 +197,14 @@ public sealed class DatabaseLoader
     /// <param name="table">The table</param>
     public static string DescribeTable(TableInfo table)
     {
-        // The output is a template with placeholder tokens rather than finished SQL, one column
-        // per line and a comma after every column except the last. For example, columns a and b
-        // give "<open>a<close>," then "<open>b<close>".
-        var builder = new StringBuilder("<select>");
+        // One column per line with a comma after every column except the last, each name quoted.
+        // For example, columns a and b give "\"a\"," then "\"b\"".
+        var builder = new StringBuilder("SELECT");
         builder.AppendLine();
         int index = 1;
         foreach (var column in table.Columns)
         {
-            builder.Append("<open>" + column.Name + "<close>");
+            builder.Append(QuoteIdentifier(column.Name));
             if (index < table.Columns.Count)
             {
                 builder.Append(',');
@@ -214,8 +214,8 @@ public sealed class DatabaseLoader
             index++;
         }
 
-        builder.AppendLine("<from>");
-        builder.AppendLine("<open>" + table.Name + "<close>");
+        builder.AppendLine("FROM");
+        builder.AppendLine(QuoteIdentifier(table.Name));
         return builder.ToString();
     }
 
@@ -314,12 +314,13 @@ public sealed class DatabaseLoader
     /// <summary>
     /// The REGEXP function
     /// </summary>
-    [SQLiteFunction(Name = "REGEXP", Arguments = 1, FuncType = FunctionType.Scalar)]
+    /// <remarks>SQLite calls regexp(pattern, value) for "value REGEXP pattern".</remarks>
+    [SQLiteFunction(Name = "REGEXP", Arguments = 2, FuncType = FunctionType.Scalar)]
     public sealed class RegexFunction : SQLiteFunction
     {
         public override object Invoke(object[] args)
         {
-            return Convert.ToInt32(args[0]) + 1;
+            return Regex.IsMatch(Convert.ToString(args[1]), Convert.ToString(args[0]));
         }
     }
 }

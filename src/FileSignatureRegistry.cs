@@ -86,11 +86,11 @@ public sealed class FileSignatureRegistry
 			{
 				item.Binary = AppUtilities.HexToBytes(item.Hex);
 
-				// The CSV Name column is matched against the dash-separated hex keys. Rows with no
+				// The CSV Hex column is matched against the dash-separated hex keys. Rows with no
 				// match keep the default ImageType.
-				if (ImageTypeHash.ContainsKey(item.Name))
+				if (ImageTypeHash.ContainsKey(item.Hex))
 				{
-					item.ImageType = ImageTypeHash[item.Name];
+					item.ImageType = ImageTypeHash[item.Hex];
 				}
 			}
 
