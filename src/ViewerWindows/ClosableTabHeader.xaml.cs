@@ -13,6 +13,7 @@ namespace ViewerWindows
             this.Header = Header;
             this.SetTabItem(Tab);
             this.InitializeComponent();
+            this.PreviewImage.Source = this.normalImage;
         }
 
         public delegate void ClickEventHandler(object sender, TabSelectedEventArgs e);
@@ -76,8 +77,8 @@ namespace ViewerWindows
 
         private void PreviewImage_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            // Swapping the icon on enter and leave gives the hover effect; until the first leave
-            // the image has whatever source the markup sets.
+            // Swapping the icon on enter and leave gives the hover effect; the constructor
+            // sets the normal icon first.
             this.PreviewImage.Source = this.hoverImage;
         }
 
