@@ -234,11 +234,11 @@ public sealed class DatabaseLoader
             {
                 var name = Convert.ToString(row["ColumnName"]);
                 var type = (Type)row["DataType"];
-                // Date columns are exposed as long values, so the table's column type must match
-                // the raw value that ReadValue returns for them.
+                // Date columns are exposed as the raw value SQLite stores (an integer, a real or
+                // text), so the table's column type is object to take whichever ReadValue returns.
                 if (type == typeof(DateTime))
                 {
-                    type = typeof(long);
+                    type = typeof(object);
                 }
 
                 // Binary columns are wrapped in BinaryData, which carries the detected file
@@ -288,7 +288,16 @@ public sealed class DatabaseLoader
         // the value's type.
         if (reader.GetFieldType(ordinal) == typeof(DateTime))
         {
-            return reader.GetInt64(ordinal);
+            // Read by storage class, as GetValue would parse the value as a date.
+            switch (((SQLiteDataReader)reader).GetFieldAffinity(ordinal))
+            {
+                case TypeAffinity.Double:
+                    return reader.GetDouble(ordinal);
+                case TypeAffinity.Text:
+                    return reader.GetString(ordinal);
+                default:
+                    return reader.GetInt64(ordinal);
+            }
         }
 
         if (reader.GetFieldType(ordinal) == typeof(byte[]))

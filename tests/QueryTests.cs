@@ -78,12 +78,13 @@ public sealed class QueryTests : TestFolder
     [Fact]
     public void NullAndDateCellsAreReadAsTheirColumnTypes()
     {
-        SchemaContext schema = Load("CREATE TABLE events (at DATETIME, note TEXT); INSERT INTO events VALUES (@p0, NULL);", 1700000000L);
+        SchemaContext schema = Load(
+            "CREATE TABLE events (id INTEGER, at DATETIME, note TEXT); INSERT INTO events VALUES (1, @p0, NULL), (2, @p1, 'x'), (3, @p2, 'y');",
+            "2024-01-02 03:04:05", 1700000000L, 2460000.5);
 
-        DataTable table = DatabaseLoader.RunQuery(schema.GetConnection(), "SELECT at, note FROM events");
+        DataTable table = DatabaseLoader.RunQuery(schema.GetConnection(), DatabaseLoader.DescribeTable(schema.Tables.Single()) + "ORDER BY id");
 
-        Assert.Equal(typeof(long), table.Columns["at"].DataType);
-        Assert.Equal(1700000000L, table.Rows[0]["at"]);
+        Assert.Equal(new object[] { "2024-01-02 03:04:05", 1700000000L, 2460000.5 }, table.Rows.Cast<DataRow>().Select(r => r["at"]));
         Assert.Equal(System.DBNull.Value, table.Rows[0]["note"]);
     }
 
