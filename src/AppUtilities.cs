@@ -78,6 +78,7 @@ public sealed class AppUtilities
 		using (pngStream)
 		{
 			bitmap.Save(pngStream, System.Drawing.Imaging.ImageFormat.Png);
+			bitmap.Dispose();
 			pngStream.Position = 0;
 
 			var image = new BitmapImage();

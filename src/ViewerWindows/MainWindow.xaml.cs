@@ -305,8 +305,17 @@ namespace ViewerWindows
             this.sqlListView.SetIndex(tableCount + 1);
             string sqlText = DatabaseLoader.DescribeTable(schema);
             // The query runs synchronously on the UI thread before the tab is built, so a failure
-            // here leaves no tab.
-            DataTable t = DatabaseLoader.RunQuery(schema.Schema.GetConnection(), sqlText);
+            // here is logged and leaves no tab.
+            DataTable t;
+            try
+            {
+                t = DatabaseLoader.RunQuery(schema.Schema.GetConnection(), sqlText);
+            }
+            catch (Exception exc)
+            {
+                AppUtilities.LogException(exc);
+                return;
+            }
             QueryResultModel sql = new QueryResultModel()
             {
                 Sql = sqlText,
