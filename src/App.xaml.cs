@@ -10,7 +10,7 @@ namespace DatabaseViewer
     {
         protected override void OnStartup(StartupEventArgs e)
         {
-            // Opened files are copied into the log folder, so it must exist before anything loads.
+            // Opened files are copied into the temp folder, so it must exist before anything loads.
             AppPaths.EnsureDirectories();
             base.OnStartup(e);
         }

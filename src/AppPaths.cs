@@ -8,7 +8,7 @@ public static class AppPaths
 {
     private static string _applicationDirName = "DatabaseViewer";
     private static string _configDirName = "config";
-    private static string _styleDirName = "styles";
+    private static string _tempDirName = "styles";
 
     /// <summary>
     /// Creates all application directories
@@ -23,16 +23,16 @@ public static class AppPaths
             Directory.CreateDirectory(baseDir);
         }
 
-        string configDir = GetCacheFolder();
+        string configDir = GetConfigFolder();
         if (!Directory.Exists(configDir))
         {
             Directory.CreateDirectory(configDir);
         }
 
-        string stylesFolder = GetLogFolder();
-        if (!Directory.Exists(stylesFolder))
+        string tempDir = GetTempFolder();
+        if (!Directory.Exists(tempDir))
         {
-            Directory.CreateDirectory(stylesFolder);
+            Directory.CreateDirectory(tempDir);
         }
     }
 
@@ -47,18 +47,18 @@ public static class AppPaths
     }
 
     /// <summary>
-    /// Gets the cache folder
+    /// Gets the config folder
     /// </summary>
-    public static string GetCacheFolder()
+    public static string GetConfigFolder()
     {
         return GetBaseFolder() + Path.DirectorySeparatorChar + _configDirName;
     }
 
     /// <summary>
-    /// Gets the log folder
+    /// Gets the folder that holds the temporary copies
     /// </summary>
-    public static string GetLogFolder()
+    public static string GetTempFolder()
     {
-        return GetCacheFolder() + Path.DirectorySeparatorChar + _styleDirName;
+        return GetConfigFolder() + Path.DirectorySeparatorChar + _tempDirName;
     }
 }

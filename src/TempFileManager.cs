@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// Maps each source path to a writable copy in the log folder, so files are examined without
+/// Maps each source path to a writable copy in the temp folder, so files are examined without
 /// touching the originals.
 /// </summary>
 public sealed class TempFileManager
@@ -23,7 +23,7 @@ public sealed class TempFileManager
 			return TempFiles[path];
 		}
 
-		string basePath = AppPaths.GetLogFolder();
+		string basePath = AppPaths.GetTempFolder();
 		string tempFilename = string.Format("{0}\\{1}", basePath, System.Guid.NewGuid().ToString());
 		// Loops until it finds an unused GUID name, so File.Copy never fails because the target
 		// exists.
@@ -47,7 +47,7 @@ public sealed class TempFileManager
 	internal string CopyDirectoryToTemp(string path, bool isRecursive)
 	{
 		//Get unique temp path
-		string basePath = AppPaths.GetLogFolder();
+		string basePath = AppPaths.GetTempFolder();
 		string tempPath = string.Format("{0}\\{1}", basePath, System.Guid.NewGuid().ToString());
 		while (Directory.Exists(tempPath))
 		{
@@ -106,14 +106,14 @@ public sealed class TempFileManager
 	}
 
 	/// <summary>
-	/// Deletes everything in the log folder, including files this instance did not create. Locked
+	/// Deletes everything in the temp folder, including files this instance did not create. Locked
 	/// files stay behind silently.
 	/// </summary>
 	internal void CleanUp()
 	{
 		// The mapping is reset first so no stale path points at a deleted copy.
 		TempFiles = new Dictionary<string, string>();
-		string path = AppPaths.GetLogFolder();
+		string path = AppPaths.GetTempFolder();
 		DeleteFilesIn(path);
 
 		//Delete folders

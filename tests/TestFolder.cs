@@ -3,7 +3,7 @@ using System.Data.SQLite;
 using System.IO;
 using Xunit;
 
-// The loader empties the shared log folder after each load, so loads must not overlap.
+// The loader empties the shared temp folder after each load, so loads must not overlap.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
