@@ -21,13 +21,13 @@ public sealed class BrowserState
     /// </summary>
     public BrowserState()
     {
-        SetTables(new ObservableCollection<DatabaseFile>());
+        SetFiles(new ObservableCollection<DatabaseFile>());
     }
 
     /// <summary>
     /// Gets the database files
     /// </summary>
-    public ObservableCollection<DatabaseFile> GetTables()
+    public ObservableCollection<DatabaseFile> GetFiles()
     {
         return _files;
     }
@@ -36,7 +36,7 @@ public sealed class BrowserState
     /// Sets the database files
     /// </summary>
     /// <param name="files">The files</param>
-    public void SetTables(ObservableCollection<DatabaseFile> files)
+    public void SetFiles(ObservableCollection<DatabaseFile> files)
     {
         _files = files;
     }

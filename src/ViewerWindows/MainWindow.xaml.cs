@@ -18,7 +18,7 @@ namespace ViewerWindows
     {
         static MainWindow singleton;
         ProgressWindow waitingWindow;
-        BrowserState sqlListView;
+        BrowserState browserState;
 
         public MainWindow()
         {
@@ -28,8 +28,8 @@ namespace ViewerWindows
             // reference.
             singleton = this;
 
-            sqlListView = new BrowserState();
-            this.treeView.ItemsSource = sqlListView.GetTables();
+            browserState = new BrowserState();
+            this.treeView.ItemsSource = browserState.GetFiles();
 
             this.Title = AppUtilities.AppTitle;
             // Captures the UI context here, on the UI thread, so scan continuations can later be
@@ -70,10 +70,10 @@ namespace ViewerWindows
                 {
                     // Throws if the selected tab's content is not a BinaryDataView or has no SQL;
                     // the catch logs it instead of crashing.
-                    QueryResultModel table = (tab.Content as BinaryDataView).View;
-                    DataTable dataTable = DatabaseLoader.RunQuery(table.Schema.GetConnection(), table.Sql);
-                    table.Data = dataTable.DefaultView;
-                    table.Images = ImageLoader.LoadImages(dataTable);
+                    QueryResultModel model = (tab.Content as BinaryDataView).View;
+                    DataTable dataTable = DatabaseLoader.RunQuery(model.Schema.GetConnection(), model.Sql);
+                    model.Data = dataTable.DefaultView;
+                    model.Images = ImageLoader.LoadImages(dataTable);
                 }
                 catch (Exception ex)
                 {
@@ -103,7 +103,7 @@ namespace ViewerWindows
                         files.Add(file);
                         List<DatabaseFile> dbList = ds.LoadDatabases(files);
                         foreach (DatabaseFile db in dbList)
-                            sqlListView.GetTables().Add(db);
+                            browserState.GetFiles().Add(db);
                     }
                     else
                         MessageBox.Show(StringTable.GetString(-24639439), AppUtilities.AppTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -133,7 +133,7 @@ namespace ViewerWindows
 
         private void RunSearch(CancellationToken cancellationToken, string folder, bool recurse)
         {
-            var Params = new 
+            var parameters = new 
             {
                 Ct = cancellationToken,
                 FolderName = folder,
@@ -142,30 +142,30 @@ namespace ViewerWindows
 
             // Scanning and loading run off the UI thread; the same token cancels both the task and
             // the work inside it.
-            Task<List<DatabaseFile>> task1 = Task.Factory.StartNew(() =>
+            Task<List<DatabaseFile>> scanTask = Task.Factory.StartNew(() =>
             {
-                FileScanner fs = new FileScanner(Params.Ct);
-                DatabaseLoader ds = new DatabaseLoader(Params.Ct);
-                List<String> files = fs.FindDatabaseFiles(Params.FolderName, Params.FolderRecurse);
+                FileScanner fs = new FileScanner(parameters.Ct);
+                DatabaseLoader ds = new DatabaseLoader(parameters.Ct);
+                List<String> files = fs.FindDatabaseFiles(parameters.FolderName, parameters.FolderRecurse);
                 List<DatabaseFile> dbList = ds.LoadDatabases(files);
                 return dbList;
-            }, Params.Ct, TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.Default);
+            }, parameters.Ct, TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.Default);
             // Registered with no token so the canceled handler still runs and closes the progress
             // window after a cancel.
-            task1.ContinueWith((task) =>
+            scanTask.ContinueWith((task) =>
             {
                 ScanFolderCanceled();
             }, System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnCanceled, UiContext.GetTaskScheduler());
             // These two use the scan token, so once it is canceled they are themselves canceled
             // and never run.
-            task1.ContinueWith((parent) =>
+            scanTask.ContinueWith((parent) =>
             {
                 ScanFolderFaulted(parent.Exception);
-            }, Params.Ct, TaskContinuationOptions.OnlyOnFaulted, UiContext.GetTaskScheduler());
-            task1.ContinueWith((parent) =>
+            }, parameters.Ct, TaskContinuationOptions.OnlyOnFaulted, UiContext.GetTaskScheduler());
+            scanTask.ContinueWith((parent) =>
             {
                 ScanFolderComplete(parent.Result);
-            }, Params.Ct, TaskContinuationOptions.OnlyOnRanToCompletion, UiContext.GetTaskScheduler());
+            }, parameters.Ct, TaskContinuationOptions.OnlyOnRanToCompletion, UiContext.GetTaskScheduler());
         }
     
         private void ScanFolderComplete(List<DatabaseFile> dbList)
@@ -177,7 +177,7 @@ namespace ViewerWindows
             if (dbList.Count > 0)
             {
                 foreach (DatabaseFile db in dbList)
-                    sqlListView.GetTables().Add(db);
+                    browserState.GetFiles().Add(db);
             }
             else
                 MessageBox.Show(StringTable.GetString(-24639311), AppUtilities.AppTitle, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -233,7 +233,7 @@ namespace ViewerWindows
             // Process save file dialog box results
             if (result == true)
             {
-                AppUtilities.ExportSchemaToJson(sqlListView.GetTables().ToList(), dlg.FileName);
+                AppUtilities.ExportSchemaToJson(browserState.GetFiles().ToList(), dlg.FileName);
                 MessageBox.Show(StringTable.GetString(-24638682), AppUtilities.AppTitle, MessageBoxButton.OK, MessageBoxImage.Information);
             }
             }
@@ -298,37 +298,37 @@ namespace ViewerWindows
         {
             TabItem tab;
 
-            TableInfo schema = this.treeView.SelectedItem as TableInfo;
+            TableInfo table = this.treeView.SelectedItem as TableInfo;
 
             // The counter only grows, so tab titles stay unique even after tabs are closed.
-            int tableCount = this.sqlListView.GetIndex();
-            this.sqlListView.SetIndex(tableCount + 1);
-            string sqlText = DatabaseLoader.DescribeTable(schema);
+            int tabCount = this.browserState.GetIndex();
+            this.browserState.SetIndex(tabCount + 1);
+            string sqlText = DatabaseLoader.DescribeTable(table);
             // The query runs synchronously on the UI thread before the tab is built, so a failure
             // here is logged and leaves no tab.
-            DataTable t;
+            DataTable dataTable;
             try
             {
-                t = DatabaseLoader.RunQuery(schema.Schema.GetConnection(), sqlText);
+                dataTable = DatabaseLoader.RunQuery(table.Schema.GetConnection(), sqlText);
             }
             catch (Exception exc)
             {
                 AppUtilities.LogException(exc);
                 return;
             }
-            QueryResultModel sql = new QueryResultModel()
+            QueryResultModel model = new QueryResultModel()
             {
                 Sql = sqlText,
-                Data = t.DefaultView,
-                Images = ImageLoader.LoadImages(t),
-                Schema = schema.Schema
+                Data = dataTable.DefaultView,
+                Images = ImageLoader.LoadImages(dataTable),
+                Schema = table.Schema
             };
             tab = new TabItem();
-            ClosableTabHeader tabItem = new ClosableTabHeader(string.Format(StringTable.GetString(-24639022), this.sqlListView.GetIndex()), tab);
-            tabItem.AddClickHandler(new ClosableTabHeader.ClickEventHandler(OnCloseTab));
-            tab.Header = tabItem;
+            ClosableTabHeader tabHeader = new ClosableTabHeader(string.Format(StringTable.GetString(-24639022), this.browserState.GetIndex()), tab);
+            tabHeader.AddClickHandler(new ClosableTabHeader.ClickEventHandler(OnCloseTab));
+            tab.Header = tabHeader;
 
-            tab.Content = new BinaryDataView(sql);
+            tab.Content = new BinaryDataView(model);
             this.tabControl.Items.Add(tab);
             this.tabControl.SelectedItem = tab;
         }
@@ -337,21 +337,21 @@ namespace ViewerWindows
         {
             DatabaseFile database = this.treeView.SelectedItem as DatabaseFile;
 
-            int tableCount = this.sqlListView.GetIndex();
-            this.sqlListView.SetIndex(tableCount + 1);
+            int tabCount = this.browserState.GetIndex();
+            this.browserState.SetIndex(tabCount + 1);
 
             // Opens an empty query tab for the database with no SQL or data yet.
-            QueryResultModel sql = new QueryResultModel()
+            QueryResultModel model = new QueryResultModel()
             {
                 Schema = database.Schema
             };
 
             TabItem tab = new TabItem();
-            ClosableTabHeader tabItem = new ClosableTabHeader(string.Format(StringTable.GetString(-24639022), this.sqlListView.GetIndex()), tab);
-            tabItem.AddClickHandler(new ClosableTabHeader.ClickEventHandler(OnCloseTab));
-            tab.Header = tabItem;
+            ClosableTabHeader tabHeader = new ClosableTabHeader(string.Format(StringTable.GetString(-24639022), this.browserState.GetIndex()), tab);
+            tabHeader.AddClickHandler(new ClosableTabHeader.ClickEventHandler(OnCloseTab));
+            tab.Header = tabHeader;
 
-            tab.Content = new BinaryDataView(sql);
+            tab.Content = new BinaryDataView(model);
             this.tabControl.Items.Add(tab);
             this.tabControl.SelectedItem = tab;
         }
