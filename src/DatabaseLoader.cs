@@ -80,7 +80,7 @@ public sealed class DatabaseLoader
     {
         // The temporary copy is opened read-only and must already exist; FailIfMissing stops
         // SQLite from creating an empty database at that path.
-        var fileStream = new SQLiteConnection(new SQLiteConnectionStringBuilder
+        var fileConnection = new SQLiteConnection(new SQLiteConnectionStringBuilder
         {
             DataSource = filePath,
             FailIfMissing = true,
@@ -88,9 +88,9 @@ public sealed class DatabaseLoader
         }.ConnectionString);
         try
         {
-            fileStream.Open();
+            fileConnection.Open();
             var schema = new SchemaContext(file);
-            using (var cmd = new SQLiteCommand(fileStream))
+            using (var cmd = new SQLiteCommand(fileConnection))
             {
                 cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
                 cmd.CommandType = CommandType.Text;
@@ -106,7 +106,7 @@ public sealed class DatabaseLoader
             // Get the record counts and the column info
             foreach (var table in schema.Tables)
             {
-                using (var cmd = new SQLiteCommand(fileStream))
+                using (var cmd = new SQLiteCommand(fileConnection))
                 {
                     // Table names come from the file itself, so they are quoted before being put
                     // into the query text.
@@ -121,7 +121,7 @@ public sealed class DatabaseLoader
                     }
                 }
 
-                using (var cmd = new SQLiteCommand(fileStream))
+                using (var cmd = new SQLiteCommand(fileConnection))
                 {
                     // The select is only executed to read the result schema; no rows are fetched.
                     cmd.CommandText = string.Format("select * from {0}", QuoteIdentifier(table.Name));
@@ -134,14 +134,14 @@ public sealed class DatabaseLoader
 
                             var type = Convert.ToString(row["DataTypeName"]);
 
-                            var sqlCommand = (Type)row["DataType"];
+                            var dataType = (Type)row["DataType"];
 
                             var dbcol = new ColumnInfo
                             {
                                 Name = name,
                                 Alias = type
                             };
-                            dbcol.SetClrType(sqlCommand);
+                            dbcol.SetClrType(dataType);
                             table.Columns.Add(dbcol);
                         }
                     }
@@ -151,25 +151,25 @@ public sealed class DatabaseLoader
             // The whole database is copied into memory before the file connection is disposed, so
             // later queries keep working after the temporary copy has been deleted in
             // LoadDatabases.
-            var memstream = new SQLiteConnection("Data Source=:memory:");
+            var memoryConnection = new SQLiteConnection("Data Source=:memory:");
 
             // Open the memory database
-            memstream.Open();
+            memoryConnection.Open();
 
             // Backup the file database to the memory database
-            fileStream.BackupDatabase(memstream, "main", "main", -1, null, 0);
+            fileConnection.BackupDatabase(memoryConnection, "main", "main", -1, null, 0);
 
             // The schema keeps the in-memory connection open; it is not disposed here.
-            schema.SetConnection(memstream);
+            schema.SetConnection(memoryConnection);
 
             // Register the REGEXP function
-            SqliteExtensions.RegisterSqliteFunction(memstream, new RegexFunction());
+            SqliteExtensions.RegisterSqliteFunction(memoryConnection, new RegexFunction());
 
             return schema;
         }
         finally
         {
-            fileStream.Dispose();
+            fileConnection.Dispose();
         }
     }
 

@@ -67,15 +67,15 @@ public sealed class ImageLoader
 
         if (!isSvg)
         {
-            using (var fileStream = new MemoryStream(data))
-            using (var systemImage = System.Drawing.Image.FromStream(fileStream, false, false))
+            using (var stream = new MemoryStream(data))
+            using (var systemImage = System.Drawing.Image.FromStream(stream, false, false))
                 width = systemImage.PhysicalDimension.Width;
         }
 
         // Raster images wider than 500 units are passed to the loader with this flag set; SVG data
         // always has a width of 0 here, so it is never flagged.
-        var isFileContainerFile = width > 500;
+        var isThumbnail = width > 500;
 
-        return AppUtilities.LoadImage(data, isSvg, isFileContainerFile);
+        return AppUtilities.LoadImage(data, isSvg, isThumbnail);
     }
 }

@@ -14,9 +14,9 @@ namespace ViewerWindows
         /// <summary>
         /// The bytes are passed to the hex control unchanged.
         /// </summary>
-        public void LoadData(byte[] DefaultContents)
+        public void LoadData(byte[] bytes)
         {
-            this.HexView.LoadBytes(DefaultContents);
+            this.HexView.LoadBytes(bytes);
         }
     }
 }

@@ -8,11 +8,11 @@ namespace ViewerWindows
         private bool allowClose;
         private System.Threading.CancellationTokenSource cancellation;
 
-        public ProgressWindow(string Message, System.Threading.CancellationTokenSource Token = null)
+        public ProgressWindow(string Message, System.Threading.CancellationTokenSource cancellation = null)
         {
             this.InitializeComponent();
             this.MessageLabel.Content = Message + StringTable.GetString(-24640148);
-            this.cancellation = Token;
+            this.cancellation = cancellation;
             this.Title = AppUtilities.AppTitle;
         }
 
