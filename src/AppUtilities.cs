@@ -202,7 +202,7 @@ public sealed class AppUtilities
 			schema.Databases.Add(dDatabase);
 
 			// Tables and columns are sorted by name so the JSON output is stable between runs.
-			foreach (var table in System.Linq.Enumerable.OrderBy(database.Schema.Tables, x => x.Name))
+			foreach (var table in database.Schema.Tables.OrderBy(x => x.Name))
 			{
 				var dTable = new DatabaseManifest.TableDescriptor
 				{
@@ -210,7 +210,7 @@ public sealed class AppUtilities
 				};
 				dTable.Columns = new System.Collections.Generic.List<DatabaseManifest.ColumnDescriptor>();
 				dDatabase.Tables.Add(dTable);
-				foreach (var column in System.Linq.Enumerable.OrderBy(table.Columns, x => x.Name))
+				foreach (var column in table.Columns.OrderBy(x => x.Name))
 				{
 					var dColumn = new DatabaseManifest.ColumnDescriptor
 					{

@@ -1,10 +1,8 @@
 using System;
-using System.Runtime.InteropServices;
 
 /// <summary>
 /// Byte array comparison utilities
 /// </summary>
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 internal static class ByteArrayComparer
 {
     internal static bool AreEqual(byte[] array1, byte[] array2)

@@ -51,9 +51,7 @@ namespace ViewerWindows
             while (source != null && !(source is TreeViewItem))
                 source = VisualTreeHelper.GetParent(source);
 
-            TreeViewItem item = source as TreeViewItem;
-
-            return item;
+            return source as TreeViewItem;
         }
 
         private void OnCloseTab(object sender, TabSelectedEventArgs e)
@@ -147,8 +145,7 @@ namespace ViewerWindows
                 FileScanner fs = new FileScanner(parameters.Ct);
                 DatabaseLoader ds = new DatabaseLoader(parameters.Ct);
                 List<String> files = fs.FindDatabaseFiles(parameters.FolderName, parameters.FolderRecurse);
-                List<DatabaseFile> dbList = ds.LoadDatabases(files);
-                return dbList;
+                return ds.LoadDatabases(files);
             }, parameters.Ct, TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.Default);
             // Registered with no token so the canceled handler still runs and closes the progress
             // window after a cancel.
